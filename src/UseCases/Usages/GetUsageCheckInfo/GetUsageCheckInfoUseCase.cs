@@ -43,11 +43,13 @@ internal class GetUsageCheckInfoUseCase : BaseQueryHandler, IRequestHandler<GetU
         if (usage is null)
             throw LicensingExceptions.LicenseUsageIdIsInvalid();
 
+        var now = DateTime.UtcNow;
+
         var licenseUsageCheckInfoDto = new GetUsageCheckInfoDto
         {
             UsageId = usage.Id,
-            LastUsageCheck = DateTime.UtcNow,
-            NextUsageCheck = DateTime.UtcNow.AddDays(NEXT_USAGE_CHECK_IN_DAYS),
+            LastUsageCheck = now,
+            NextUsageCheck = now.AddDays(NEXT_USAGE_CHECK_IN_DAYS),
         };
 
         licenseUsageCheckInfoDto.Signature = SignAndGetSignature(licenseUsageCheckInfoDto);

@@ -65,8 +65,8 @@ internal class SearchUsagesUseCase : BaseQueryHandler, IRequestHandler<SearchUsa
     {
         usages = GetUsagesList(usages, environment, term, fromDateTime, toDateTime);
 
-        // Any sort order other than Desc gives ascending order by creation time.
-        usages = sortOrder == SortOrder.Desc ? 
+        // Any sort order other than Descending gives ascending order by creation time.
+        usages = sortOrder == SortOrder.Descending ? 
             usages.OrderByDescending(u => u.CreationTime.DateTime).ToList() : 
             usages.OrderBy(u => u.CreationTime.DateTime).ToList();
 

@@ -21,12 +21,12 @@ public class MessagePlaceholder
     /// <summary>
     /// A resource placeholder shows the resource's text for its key, or the text itself when it is no key.
     /// </summary>
-    public string GetText() => _resourceType is null ? _text : GetResourceText(_text, _resourceType) ?? _text;
+    internal string GetText() => _resourceType is null ? _text : GetResourceText(_text, _resourceType) ?? _text;
 
     /// <summary>
     /// The text of <paramref name="key"/> in <paramref name="resourceType"/>, formatted with the placeholders' texts.
     /// </summary>
-    public static string FormatMessage(string key, Type resourceType, IEnumerable<MessagePlaceholder>? placeholders)
+    internal static string FormatMessage(string key, Type resourceType, IEnumerable<MessagePlaceholder>? placeholders)
     {
         var text = GetResourceText(key, resourceType) ?? key;
         return placeholders is null ? text : string.Format(text, placeholders.Select(p => p.GetText()).ToArray<object>());

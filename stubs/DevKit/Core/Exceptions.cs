@@ -32,6 +32,7 @@ public class MessagePlaceholder
         return placeholders is null ? text : string.Format(text, placeholders.Select(p => p.GetText()).ToArray<object>());
     }
 
+    // The resource class's own cached ResourceManager, as the Designer-style classes expose it.
     private static string? GetResourceText(string key, Type resourceType) =>
-        new ResourceManager(resourceType).GetString(key);
+        ((ResourceManager)resourceType.GetProperty(nameof(ResourceManager))!.GetValue(null)!).GetString(key);
 }

@@ -225,7 +225,7 @@ public sealed class License : AggregateRoot
         }
     }
 
-    private bool IsExpired()
+    public bool IsExpired()
     {
         return ExpireDateTime.DateTime < DateTime.UtcNow;
     }

@@ -12,6 +12,7 @@ internal class MappingProfile : Profile
         // local clock, not UTC.
         CreateMap<License, GetLicenseDto>()
             .ForMember(dest => dest.ExpirationIsUnlimited, opt => opt.MapFrom(src => src.ExpirationIsUnlimited()))
+            .ForMember(dest => dest.IsExpired, opt => opt.MapFrom(src => src.IsExpired()))
             .ForMember(dest => dest.UsagesCount, opt => opt.MapFrom(src => src.Usages.Count))
             .ForMember(dest => dest.ExpireDateTime, opt => opt.MapFrom(src => src.ExpireDateTime.ToLocalTime()))
             .ForMember(dest => dest.ExpirationWarningThresholdDays, opt => opt.MapFrom(src => src.GetExpirationWarningThresholdDays()));

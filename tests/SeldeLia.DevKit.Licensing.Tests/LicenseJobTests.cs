@@ -99,6 +99,7 @@ public class LicenseJobTests(LicensingFixture fixture)
         Assert.True(fixture.Verifies(unsigned, license.Signature));
         Assert.Equal(("Professional", "PRO"), (license.PlanDisplayName, license.PlanSystemName));
         Assert.Equal(DateTimeKind.Local, license.ExpireDateTime.DateTime.Kind);
+        Assert.False(license.IsExpired);
         Assert.Equal([AccessDenied], (await stranger.ServiceProvider.GetRequiredService<ILicenseService>().GetLicense(id)).Errors);
     }
 

@@ -50,7 +50,8 @@ public class UsageJobTests(LicensingFixture fixture)
         var result = await licenses.AddUsageAndGetUsageCheckInfo(expired.Key, ApplicationEnvironment.Production, "fe80::1");
 
         Assert.Equal(["The license has expired."], result.Errors);
-        Assert.Equal(0, (await licenses.GetLicense(expired.Id)).Value.UsagesCount);
+        var stored = (await licenses.GetLicense(expired.Id)).Value;
+        Assert.Equal((0, true), (stored.UsagesCount, stored.IsExpired));
     }
 
     [Fact]

@@ -64,7 +64,7 @@ internal class GetLicenseUseCase : BaseQueryHandler, IRequestHandler<GetLicenseR
 
         if (planSystemName.IsNullOrEmptyOrWhiteSpace())
         {
-            _logger.LogError("Plan {PlanSystemName} was not found!", planSystemName);
+            _logger.LogError("Plan {PlanId} was not found!", license.PlanId);
 
             throw new ApplicationException("Unknown_Exception_Error", typeof(CoreResource));
         }

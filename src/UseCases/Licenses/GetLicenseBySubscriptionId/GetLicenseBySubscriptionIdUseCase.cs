@@ -60,7 +60,7 @@ internal class GetLicenseBySubscriptionIdUseCase : BaseQueryHandler, IRequestHan
 
         if (planSystemName.IsNullOrEmptyOrWhiteSpace())
         {
-            _logger.LogError("Plan {PlanSystemName} was not found!", planSystemName);
+            _logger.LogError("Plan {PlanId} was not found!", license.PlanId);
 
             throw new ApplicationException("Unknown_Exception_Error", typeof(CoreResource));
         }

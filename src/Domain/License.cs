@@ -108,9 +108,7 @@ public sealed class License : AggregateRoot
     /// </summary>
     public void Renew(BillingCycle billingCycle)
     {
-        DateTime expirationTime = GetRenewedExpirationTimeByBillingCycle(billingCycle);
-
-        ExpireDateTime = Timestamp.Create(expirationTime);
+        ExpireDateTime = Timestamp.Create(GetRenewedExpirationTimeByBillingCycle(billingCycle));
 
         AddDomainEvent(new LicenseRenewed(Id, UserId, SubscriptionId, PlanId, Email, ExpireDateTime.DateTime));
         TrackChange("LicenseRenewed");

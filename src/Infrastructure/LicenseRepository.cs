@@ -29,9 +29,7 @@ internal class LicenseRepository : MongoDbBaseAggregateRepository<License>, ILic
         // Newest licenses come first.
         var sort = Builders<License>.Sort.Descending(l => l.CreationTime.DateTime);
 
-        var licenses = await _licenses.Find(filter).Sort(sort).ToListAsync();
-
-        return licenses;
+        return await _licenses.Find(filter).Sort(sort).ToListAsync();
     }
 
     public async Task<License> GetBySubscriptionId(string subscriptionId)
@@ -48,12 +46,11 @@ internal class LicenseRepository : MongoDbBaseAggregateRepository<License>, ILic
         SortDefinition<License> sort = sortOrder == SortOrder.Descending ? Builders<License>.Sort.Descending(l => l.CreationTime.DateTime) : Builders<License>.Sort.Ascending(l => l.CreationTime.DateTime);
         // pageNumber starts at 1. For example, page 3 with 20 records per page skips 40 and
         // returns records 41 to 60.
-        IEnumerable<License> records = await _licenses.Find(filter)
+        return await _licenses.Find(filter)
                                     .Sort(sort)
                                     .Skip(recordsPerPage * (pageNumber - 1))
                                     .Limit(recordsPerPage)
                                     .ToListAsync();
-        return records;
     }
 
     public async Task<int> CountAsync(string userId, string planId, string term, DateTime? fromDateTime, DateTime? toDateTime)

@@ -37,8 +37,6 @@ internal class RenewLicenseUseCase : BaseCommandHandler, IRequestHandler<RenewLi
 
         await PublishDomainEventsAsync(license.GetDomainEvents());
 
-        var result = CommandResult.Create("", license.Id);
-
-        return result;
+        return CommandResult.Create("", license.Id);
     }
 }

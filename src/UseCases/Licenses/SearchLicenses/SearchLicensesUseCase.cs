@@ -37,13 +37,11 @@ internal class SearchLicensesUseCase : BaseQueryHandler, IRequestHandler<SearchL
         foreach (var licenseDto in licensesDto)
             await GetPlanInfo(licenseDto);
         
-        var searchResultDto = new SearchOutputDto<GetLicenseDto>
+        return new SearchOutputDto<GetLicenseDto>
         {
             TotalRecords = totalActiveRecords,
             Items = licensesDto
         };
-        
-        return searchResultDto;
     }
 
     private async Task GetPlanInfo(GetLicenseDto licenseDto)

@@ -38,8 +38,6 @@ internal class AddUsageUseCase : BaseCommandHandler, IRequestHandler<AddUsageReq
         await PublishDomainEventsAsync(license.GetDomainEvents());
 
         // The new usage's id is returned so the client can ask for check info later.
-        var result = CommandResult.Create("", usage.Id);
-
-        return result;
+        return CommandResult.Create("", usage.Id);
     }
 }

@@ -63,8 +63,6 @@ internal class GetUsageCheckInfoUseCase : BaseQueryHandler, IRequestHandler<GetU
         // rebuild this exact text, fields joined by '|' in this order.
         var messageToSign = $"{licenseUsageCheckInfoDto.UsageId}|{licenseUsageCheckInfoDto.LastUsageCheck}|{licenseUsageCheckInfoDto.NextUsageCheck}";
 
-        var signature = _encryptionService.Sign(messageToSign);
-
-        return signature;
+        return _encryptionService.Sign(messageToSign);
     }
 }

@@ -46,19 +46,16 @@ internal class SearchUsagesUseCase : BaseQueryHandler, IRequestHandler<SearchUsa
         
         var usagesDto = _mapper.Map<IEnumerable<GetUsageDto>>(usages);
         
-        var searchResultDto = new SearchOutputDto<GetUsageDto>
+        return new SearchOutputDto<GetUsageDto>
         {
             TotalRecords = totalUsages,
             Items = usagesDto
         };
-        
-        return searchResultDto;
     }
 
     private long GetTotalUsagesRecords(List<Usage> usages, ApplicationEnvironment? environment, string? term, DateTime? fromDateTime, DateTime? toDateTime)
     {
-        var totalRecords = GetUsagesList(usages, environment, term, fromDateTime, toDateTime).LongCount();
-        return totalRecords;
+        return GetUsagesList(usages, environment, term, fromDateTime, toDateTime).LongCount();
     }
 
     private List<Usage> SearchUsages(List<Usage> usages, ApplicationEnvironment? environment, string? term, int pageNumber, int recordsPerPage, SortOrder sortOrder, DateTime? fromDateTime, DateTime? toDateTime)

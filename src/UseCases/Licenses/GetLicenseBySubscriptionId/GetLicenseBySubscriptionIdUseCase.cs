@@ -41,7 +41,7 @@ internal class GetLicenseBySubscriptionIdUseCase : BaseQueryHandler, IRequestHan
 
         // The access check uses the licence's stored owner, only after the licence is known to
         // exist.
-        EnsureUserHasAccess(license!.UserId, _currentUser, nameof(License) + "s");
+        EnsureUserHasAccess(license.UserId, _currentUser, nameof(License) + "s");
 
         var licenseDto = _mapper.Map<GetLicenseDto>(license);
 

@@ -11,7 +11,7 @@ namespace SeldeLia.DevKit.Licensing.UseCases.Licenses.RenewLicense;
 /// </summary>
 internal class RenewLicenseRequest : BaseCommand
 {
-    public RenewLicenseRequest(string subscriptionId, Contracts.Domain.BillingCycle billingCycle)
+    public RenewLicenseRequest(string subscriptionId, BillingCycle billingCycle)
     {
         SubscriptionId = subscriptionId;
         BillingCycle = billingCycle;
@@ -21,5 +21,5 @@ internal class RenewLicenseRequest : BaseCommand
     public string SubscriptionId { get; }
 
     [Required(ErrorMessageResourceName = nameof(CoreResource.Required), ErrorMessageResourceType = typeof(CoreResource))]
-    public Contracts.Domain.BillingCycle BillingCycle { get; set; }
+    public BillingCycle BillingCycle { get; set; }
 }

@@ -28,7 +28,7 @@ internal class SearchLicensesUseCase : BaseQueryHandler, IRequestHandler<SearchL
     {
         var licenses = await _licenseRepository.SearchAsync(request.UserId, request.PlanId, request.Term, request.PageNumber, request.RecordsPerPage, request.SortOrder, request.FromDateTime, request.ToDateTime);
 
-        var totalActiveRecords = await _licenseRepository.CountAsync(request.UserId, request.PlanId, request.Term, request.FromDateTime, request.ToDateTime);
+        var totalRecords = await _licenseRepository.CountAsync(request.UserId, request.PlanId, request.Term, request.FromDateTime, request.ToDateTime);
 
         var licensesDto = _mapper.Map<IEnumerable<GetLicenseDto>>(licenses);
 
@@ -39,7 +39,7 @@ internal class SearchLicensesUseCase : BaseQueryHandler, IRequestHandler<SearchL
         
         return new SearchOutputDto<GetLicenseDto>
         {
-            TotalRecords = totalActiveRecords,
+            TotalRecords = totalRecords,
             Items = licensesDto
         };
     }
